@@ -36,17 +36,20 @@ namespace BarcodeReaderExample.Tests
         }
 
         [Fact]
-        public void GetExpandedCorners_ReplacesTheFourthPointAndPushesEachSideOutByTheMargin()
+        public void GetExpandedCorners_ComputesTheFourthPointFromThreeOrReplacesItAndPushesEachSideOutByTheMargin()
         {
             var raw = new[] { new QrOverlay.Pt(0, 100), new QrOverlay.Pt(0, 0), new QrOverlay.Pt(100, 0), new QrOverlay.Pt(130, 120) };
 
-            QrOverlay.Pt[] corners = QrOverlay.GetExpandedCorners(raw, 0.1f);
-
-            var expected = new[] { (-10f, -10f), (110f, -10f), (110f, 110f), (-10f, 110f) };
-            for (int i = 0; i < 4; i++)
+            foreach (QrOverlay.Pt[] points in new[] { raw[..3], raw })
             {
-                Assert.Equal(expected[i].Item1, corners[i].X, 0.01f);
-                Assert.Equal(expected[i].Item2, corners[i].Y, 0.01f);
+                QrOverlay.Pt[] corners = QrOverlay.GetExpandedCorners(points, 0.1f);
+
+                var expected = new[] { (-10f, -10f), (110f, -10f), (110f, 110f), (-10f, 110f) };
+                for (int i = 0; i < 4; i++)
+                {
+                    Assert.Equal(expected[i].Item1, corners[i].X, 0.01f);
+                    Assert.Equal(expected[i].Item2, corners[i].Y, 0.01f);
+                }
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using OpenCvSharp;
 using ZXing;
 using ZXing.Common;
@@ -38,14 +39,14 @@ namespace BarcodeReaderExample
         }
 
         /// <summary>
-        /// Quadrants are taken around the centroid of the first four points, and points on the
+        /// Quadrants are taken around the centroid of the points, and points on the
         /// centroid line count as right or bottom. When two points share a quadrant the later one
         /// wins, and an unreached slot stays (0,0).
         /// </summary>
         static Pt[] Sort(Pt[] pts)
         {
-            float cx = (pts[0].X+pts[1].X+pts[2].X+pts[3].X)*0.25f;
-            float cy = (pts[0].Y+pts[1].Y+pts[2].Y+pts[3].Y)*0.25f;
+            float cx = pts.Average(p => p.X);
+            float cy = pts.Average(p => p.Y);
             Pt tl=default, tr=default, br=default, bl=default;
             foreach (var p in pts) {
                 if (p.X < cx && p.Y < cy) tl = p;

@@ -31,15 +31,8 @@ namespace BarcodeReaderExample
                     continue;
                 }
 
-                // ZXing gives bottom-left, top-left, top-right (and an alignment point when the code
-                // has one); GetExpandedCorners reads four, so a missing fourth is bl + tr - tl.
-                var points = result.ResultPoints.Select(p => new QrOverlay.Pt(p.X, p.Y)).ToList();
-                if (points.Count == 3)
-                {
-                    points.Add(new QrOverlay.Pt(points[0].X + points[2].X - points[1].X, points[0].Y + points[2].Y - points[1].Y));
-                }
-
-                var corners = QrOverlay.GetExpandedCorners(points.ToArray())
+                var points = result.ResultPoints.Select(p => new QrOverlay.Pt(p.X, p.Y)).ToArray();
+                var corners = QrOverlay.GetExpandedCorners(points)
                     .Select(p => new Point((int)Math.Round(p.X), (int)Math.Round(p.Y)));
                 Cv2.Polylines(frame, new[] { corners }, true, Scalar.Green, 2);
             }
