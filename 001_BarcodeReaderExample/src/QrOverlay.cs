@@ -26,8 +26,8 @@ namespace BarcodeReaderExample
             var src = new[] { new Pt(0f,0f), new Pt(1f,0f), new Pt(1f,1f), new Pt(0f,1f) };
             // Because br completes a parallelogram, the mapping is affine, and w in Transform
             // comes out 1 up to rounding.
-            var Hdst = new[] { tl, tr, br, bl };
-            var Hmat = FindHomography(src, Hdst);
+            var dst = new[] { tl, tr, br, bl };
+            var Hmat = FindHomography(src, dst);
 
             // Margin is in unit-square coordinates, so 0.12 on a 100-pixel side pushes each edge
             // out by 12 pixels.
