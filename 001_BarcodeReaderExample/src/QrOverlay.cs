@@ -9,8 +9,8 @@ namespace BarcodeReaderExample
     public static class QrOverlay
     {
         /// <summary>
-        /// Корни: реальные 3 угла + вычисленный 4-й.
-        /// margin: доля расширения от близкого ребра до линии через далёкие корни (0.1 = 10% за квадратик).
+        /// Углы: реальные 3 угла + вычисленный 4-й.
+        /// margin: доля расширения от близкого ребра до линии через далёкие углы (0.1 = 10% за квадратик).
         /// Используем homography [0,1]² → corners, применяем к точкам (-margin..1+margin)².
         /// </summary>
         public static Pt[] GetExpandedCorners(Pt[] rawPoints, float margin = 0.12f)
